@@ -163,7 +163,7 @@ public class JourneyPlannerGameController : GameController {
 			loadPath = null;
 		}
 		else
-			path = Application.dataPath + newGameEventName;
+			path = Path.Combine(Application.dataPath, newGameEventName);
 		
 		if(File.Exists(path))
 		{
@@ -383,7 +383,7 @@ public class JourneyPlannerGameController : GameController {
 		}
 
 		
-		trail.AddControlPoint(player.transform.position, true);
+		trail.AddControlPoint(player.transform.position, true).AddComponent<ManipulationPoint>();
 		
 		
 		// The new path starts at the trail's last point, the van's position, so the remaining

@@ -1,0 +1,5 @@
+public class IntVector2
+{
+	public int x;
+	public int y;
+}
