@@ -1058,11 +1058,11 @@ public class CurveObject : MonoBehaviour
 		returnJSON.AddField("setup",setupJSON);
 
 		JSONObject pointJSON = JSONObject.Create();
-		// Saves positions from the last UpdateCurve, including the repeated first point when loop
-		// is on, relative to the object.
-		foreach(Vector3 curvePoint in controlPointPositions)
+		// Saves positions from the last UpdateCurve, relative to the object, less the first point
+		// that it repeats when loop is on, since loading repeats it again.
+		for(int i = 0; i < controlPointPositions.Count - (loop ? 1 : 0); i++)
 		{
-			pointJSON.Add(JSONTemplates.FromVector3(curvePoint - transform.position));
+			pointJSON.Add(JSONTemplates.FromVector3(controlPointPositions[i] - transform.position));
 		}
 		if(pointJSON.list != null && pointJSON.list.Count > 0)
 			returnJSON.AddField("points",pointJSON);

@@ -10,13 +10,13 @@ public static class Curves
 
 	public static List<Vector3> GetQuadraticCurve(int subdivisions, List<Vector3> points)
 	{
-		return GetQuadraticCurve(subdivisions, points != null ? points.ToArray() : null);
+		return GetQuadraticCurve(subdivisions, points.ToArray());
 	}
 
 	public static List<Vector3> GetQuadraticCurve(int subdivisions, Vector3[] points)
 	{
 		List<Vector3> curve = new List<Vector3>();
-		if(points == null || points.Length == 0)
+		if(points.Length == 0)
 			return curve;
 		if(subdivisions < 1)
 			subdivisions = 1;
@@ -45,7 +45,7 @@ public static class Curves
 	public static List<Vector3> GetCubicCurve(int subdivisions, Vector3[] points)
 	{
 		List<Vector3> curve = new List<Vector3>();
-		if(points == null || points.Length == 0)
+		if(points.Length == 0)
 			return curve;
 		if(subdivisions < 1)
 			subdivisions = 1;
@@ -72,30 +72,23 @@ public static class Curves
 	public static List<Vector3> GetCatmullCurve(int subdivisions, Vector3[] points)
 	{
 		List<Vector3> curve = new List<Vector3>();
-		if(points == null || points.Length == 0)
+		if(points.Length == 0)
 			return curve;
 		if(subdivisions < 1)
 			subdivisions = 1;
 
 		int last = points.Length-1;
-		if(points.Length == 2)
+		// One segment between each consecutive pair; the missing outer neighbours at the ends
+		// are taken as the end points themselves.
+		for(int i = 0; i < last; i++)
 		{
-			AddLine(curve, subdivisions, points[0], points[1]);
-		}
-		else if(points.Length > 2)
-		{
-			// One segment between each consecutive pair; the missing outer neighbours at the ends
-			// are taken as the end points themselves.
-			for(int i = 0; i < last; i++)
+			Vector3 p0 = points[i > 0 ? i-1 : 0];
+			Vector3 p1 = points[i];
+			Vector3 p2 = points[i+1];
+			Vector3 p3 = points[i+2 <= last ? i+2 : last];
+			for(int k = 0; k < subdivisions; k++)
 			{
-				Vector3 p0 = points[i > 0 ? i-1 : 0];
-				Vector3 p1 = points[i];
-				Vector3 p2 = points[i+1];
-				Vector3 p3 = points[i+2 <= last ? i+2 : last];
-				for(int k = 0; k < subdivisions; k++)
-				{
-					curve.Add(CatmullPoint(p0, p1, p2, p3, (float)k/subdivisions));
-				}
+				curve.Add(CatmullPoint(p0, p1, p2, p3, (float)k/subdivisions));
 			}
 		}
 		curve.Add(points[last]);
@@ -104,7 +97,7 @@ public static class Curves
 
 	public static void DrawCurve(LineRenderer lineRenderer, List<Vector3> points)
 	{
-		if(lineRenderer == null || points == null)
+		if(lineRenderer == null)
 			return;
 		lineRenderer.positionCount = points.Count;
 		for(int i = 0; i < points.Count; i++)

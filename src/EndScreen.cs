@@ -24,7 +24,13 @@ public class EndScreen : GUIScreen {
     }
 
     public override System.Collections.IEnumerator TransitionIn() {
-        causeText.text = causeTexts[(int)endGameCause];
+        Update();
         return base.TransitionIn();
+    }
+
+    // Shown again every frame the screen is up, since crew loss may change the cause after the
+    // money check has ended the game in the same frame.
+    void Update() {
+        causeText.text = causeTexts[(int)endGameCause];
     }
 }

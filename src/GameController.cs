@@ -40,7 +40,7 @@ public class GameController : MonoBehaviour {
         screenWorldDimensions = new Vector3(bottomRightWorld.x - topLeftWorld.x, topLeftWorld.y - bottomRightWorld.y, topLeftWorld.z-bottomRightWorld.z);
 
         // midZ is halfway between the two corner depths.
-        midZ = topLeftWorld.z + screenWorldDimensions.z / 2;   
+        midZ = topLeftWorld.z - screenWorldDimensions.z / 2;   
 
         centerWorld = new Vector3(topLeftWorld.x+screenWorldDimensions.x/2,topLeftWorld.y-screenWorldDimensions.y/2,midZ);
 

@@ -14,8 +14,6 @@ public class WordWrap {
     /// </summary>
     static int bombOutAt = 200;
 
-    static List<int> newlinePoss = new List<int>();
-
     public static string WrapText(string input, TextMesh textMesh, Collider fitWithin, bool overflow, bool indentFirstLines,
         TextMesh testText) {
         int numLines = 0;
@@ -27,7 +25,6 @@ public class WordWrap {
 
         numLines = 0;
 
-        newlinePoss.Clear();
         before = string.Empty;
         int splitCount = 0;
         int c = 0;
@@ -53,22 +50,19 @@ public class WordWrap {
                 test = GUIController.me.wrapTestText;
             }
 
-            // deal with newlines in the text
-            while (input.IndexOf(NEWLINE_REPLACEMENT) != -1) {
-                int pos = input.IndexOf(NEWLINE_REPLACEMENT);
-                input = input.Substring(0, pos) + input.Substring(pos + NEWLINE_REPLACEMENT.Length, input.Length - (pos + NEWLINE_REPLACEMENT.Length));
-                newlinePoss.Add(pos);
-            }
+            // A newline ends its line early: only the text before it is measured and placed.
+            int newlinePos = input.IndexOf(NEWLINE_REPLACEMENT);
+            string line = newlinePos != -1 ? input.Substring(0, newlinePos) : input;
 
-            test.text = input;
+            test.text = line;
 
             widthRatio = fitWithin.bounds.size.x / test.renderer.bounds.size.x;
 
             if (widthRatio < 1.0f) {
                 // First guess at the break: the last space before the fraction of characters that
                 // fits, e.g. ratio 0.5 on 40 characters looks back from index 20.
-                splitPos = input.LastIndexOf(' ', (int)(widthRatio * input.Length)) + 1;
-                string section = input.Substring(0, splitPos);
+                splitPos = line.LastIndexOf(' ', (int)(widthRatio * line.Length)) + 1;
+                string section = line.Substring(0, splitPos);
                 test.text = section;
                 // make sure we didn't split in the middle of a word
                 if (test.renderer.bounds.size.x > fitWithin.bounds.size.x) {
@@ -77,39 +71,21 @@ public class WordWrap {
                     section = section.Substring(0, splitPos);
                 }
 
-                if (newlinePoss.Count > 0) {
-
-                    for (int j = 0; j < newlinePoss.Count; j++) {
-
-                        if (newlinePoss[j] < section.Length && newlinePoss[j] >= 0) {
-                            before += section.Substring(0, newlinePoss[j]) + "\n";
-
-                            // need to remove newline characters from *input as well*
-                            input = section.Substring(newlinePoss[j] + NEWLINE_REPLACEMENT.Length) + input.Substring(splitPos, input.Length - splitPos);
-                        }
-                        else {
-                            before += section + "\n";
-                            input = input.Substring(splitPos, input.Length - splitPos);
-                        }
-                        // Saved positions move by the consumed length, so later ones stay relative
-                        // to the remaining input; negative ones are already used.
-                        newlinePoss[j] = newlinePoss[j] - section.Length;
-                    }
-
-                }
-                else {
-                    before += section + "\n";
-                    input = input.Substring(splitPos, input.Length - splitPos);
-                }
-
-                textMesh.text = before + input;
-                splitCount++;
-                numLines = splitCount;
+                before += section + "\n";
+                input = input.Substring(splitPos, input.Length - splitPos);
+            }
+            else if (newlinePos != -1) {
+                before += line + "\n";
+                input = input.Substring(newlinePos + NEWLINE_REPLACEMENT.Length);
             }
             else {
                 textMesh.text = before + input;
                 break;
             }
+
+            textMesh.text = before + input;
+            splitCount++;
+            numLines = splitCount;
 
             if (c == bombOutAt - 1) {
                 Debug.LogWarning("WordWrapper hit bombOutAt! Something is very wrong.");
