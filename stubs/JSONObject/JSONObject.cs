@@ -120,11 +120,6 @@ public class JSONObject
 		return Encoding.UTF8.GetString(buffer.WrittenSpan);
 	}
 
-	public override string ToString()
-	{
-		return Print();
-	}
-
 	void Write(Utf8JsonWriter writer)
 	{
 		switch(type)

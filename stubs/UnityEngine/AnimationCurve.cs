@@ -32,20 +32,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Count;
-
-        // Returns the index of the new key, or -1 when a key already exists at that time.
-        public int AddKey(Keyframe key)
-        {
-            int i = 0;
-            while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
-            if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
-            m_Keys.Insert(i, key);
-            return i;
-        }
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
         public float Evaluate(float time)
         {
             int n = m_Keys.Count;

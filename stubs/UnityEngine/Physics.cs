@@ -94,7 +94,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool useGravity = true;
-		public bool isKinematic;
 		public bool freezeRotation;
 		public Vector3 velocity;
 	}
@@ -157,7 +156,7 @@ namespace UnityEngine
 			{
 				Rigidbody body = go.GetComponent<Rigidbody>();
 				if (body == null || !go.activeInHierarchy) continue;
-				if (body.useGravity && !body.isKinematic)
+				if (body.useGravity)
 				{
 					body.velocity += gravity * dt;
 					go.transform.position += body.velocity * dt;

@@ -66,7 +66,6 @@ namespace UnityEngine
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		// Walks a copy, so a loop body may reparent or destroy children.
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
