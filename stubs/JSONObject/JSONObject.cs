@@ -4,7 +4,6 @@
 // System.Text.Json; the result is converted into JSONObject values.
 using System.Buffers;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -22,23 +21,23 @@ public class JSONObject
 	public bool b;
 	public string str;
 
-	// Set for numbers that are whole (added as int, or parsed as an integer), so they print exactly.
-	bool isInteger;
-	long integer;
-
 	JSONObject() { }
 
 	/// <summary>Parses JSON text; unparsable text gives a value of type NULL.</summary>
 	public JSONObject(string text)
 	{
-		if(text == null)
-			return;
-		if(text.Length > 0 && text[0] == '\uFEFF')
-			text = text.Substring(1);
 		try
 		{
-			using(JsonDocument doc = JsonDocument.Parse(text))
-				CopyFrom(FromElement(doc.RootElement));
+			using(JsonDocument doc = JsonDocument.Parse(text.TrimStart('\uFEFF')))
+			{
+				JSONObject parsed = FromElement(doc.RootElement);
+				type = parsed.type;
+				list = parsed.list;
+				keys = parsed.keys;
+				n = parsed.n;
+				b = parsed.b;
+				str = parsed.str;
+			}
 		}
 		catch(JsonException)
 		{
@@ -57,14 +56,9 @@ public class JSONObject
 		return new JSONObject(text);
 	}
 
-	public void AddField(string name, int value)
-	{
-		AddField(name, Number(value, true, value));
-	}
-
 	public void AddField(string name, float value)
 	{
-		AddField(name, Number(value, false, 0));
+		AddField(name, new JSONObject { type = Type.NUMBER, n = value });
 	}
 
 	public void AddField(string name, bool value)
@@ -74,22 +68,29 @@ public class JSONObject
 
 	public void AddField(string name, string value)
 	{
-		AddField(name, value == null ? new JSONObject() : new JSONObject { type = Type.STRING, str = value });
+		AddField(name, new JSONObject { type = Type.STRING, str = value });
 	}
 
 	public void AddField(string name, JSONObject value)
 	{
 		if(type != Type.OBJECT)
-			Become(Type.OBJECT);
+		{
+			type = Type.OBJECT;
+			list = new List<JSONObject>();
+			keys = new List<string>();
+		}
 		keys.Add(name);
-		list.Add(value ?? new JSONObject());
+		list.Add(value);
 	}
 
 	public void Add(JSONObject value)
 	{
 		if(type != Type.ARRAY)
-			Become(Type.ARRAY);
-		list.Add(value ?? new JSONObject());
+		{
+			type = Type.ARRAY;
+			list = new List<JSONObject>();
+		}
+		list.Add(value);
 	}
 
 	public bool HasField(string name)
@@ -100,21 +101,13 @@ public class JSONObject
 	/// <summary>The first field with this name, or null when there is none.</summary>
 	public JSONObject GetField(string name)
 	{
-		if(type != Type.OBJECT)
-			return null;
-		int index = keys.IndexOf(name);
-		return index < 0 ? null : list[index];
+		return HasField(name) ? list[keys.IndexOf(name)] : null;
 	}
 
 	public string Print(bool pretty = false)
 	{
 		ArrayBufferWriter<byte> buffer = new ArrayBufferWriter<byte>();
-		JsonWriterOptions options = new JsonWriterOptions
-		{
-			Indented = pretty,
-			Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
-			SkipValidation = true,
-		};
+		JsonWriterOptions options = new JsonWriterOptions { Indented = pretty, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		using(Utf8JsonWriter writer = new Utf8JsonWriter(buffer, options))
 			Write(writer);
 		return Encoding.UTF8.GetString(buffer.WrittenSpan);
@@ -128,12 +121,7 @@ public class JSONObject
 				writer.WriteStringValue(str);
 				break;
 			case Type.NUMBER:
-				if(isInteger)
-					writer.WriteNumberValue(integer);
-				else if(float.IsFinite(n))
-					writer.WriteNumberValue(n); // shortest round-trippable form, invariant culture
-				else
-					writer.WriteNullValue(); // JSON has no NaN or Infinity
+				writer.WriteNumberValue(n); // shortest round-trippable form, invariant culture
 				break;
 			case Type.BOOL:
 				writer.WriteBooleanValue(b);
@@ -142,7 +130,7 @@ public class JSONObject
 				writer.WriteStartObject();
 				for(int i = 0; i < list.Count; i++)
 				{
-					writer.WritePropertyName(keys[i] ?? "");
+					writer.WritePropertyName(keys[i]);
 					list[i].Write(writer);
 				}
 				writer.WriteEndObject();
@@ -159,61 +147,38 @@ public class JSONObject
 		}
 	}
 
-	void Become(Type newType)
-	{
-		if(type == Type.OBJECT || type == Type.ARRAY)
-			throw new System.InvalidOperationException("JSONObject: cannot turn an " + type + " into an " + newType + ".");
-		CopyFrom(new JSONObject());
-		type = newType;
-		list = new List<JSONObject>();
-		keys = newType == Type.OBJECT ? new List<string>() : null;
-	}
-
-	void CopyFrom(JSONObject other)
-	{
-		type = other.type;
-		list = other.list;
-		keys = other.keys;
-		n = other.n;
-		b = other.b;
-		str = other.str;
-		isInteger = other.isInteger;
-		integer = other.integer;
-	}
-
-	static JSONObject Number(float value, bool whole, long wholeValue)
-	{
-		return new JSONObject { type = Type.NUMBER, n = value, isInteger = whole, integer = wholeValue };
-	}
-
 	static JSONObject FromElement(JsonElement element)
 	{
+		JSONObject value = new JSONObject();
 		switch(element.ValueKind)
 		{
 			case JsonValueKind.String:
-				return new JSONObject { type = Type.STRING, str = element.GetString() };
+				value.type = Type.STRING;
+				value.str = element.GetString();
+				break;
 			case JsonValueKind.Number:
-				if(element.TryGetInt64(out long whole))
-					return Number(whole, true, whole);
-				double.TryParse(element.GetRawText(), NumberStyles.Float, CultureInfo.InvariantCulture, out double d);
-				return Number((float)d, false, 0);
+				value.type = Type.NUMBER;
+				value.n = element.GetSingle();
+				break;
 			case JsonValueKind.True:
 			case JsonValueKind.False:
-				return new JSONObject { type = Type.BOOL, b = element.GetBoolean() };
+				value.type = Type.BOOL;
+				value.b = element.GetBoolean();
+				break;
 			case JsonValueKind.Object:
-				JSONObject obj = Create();
-				obj.Become(Type.OBJECT);
+				value.type = Type.OBJECT;
+				value.list = new List<JSONObject>();
+				value.keys = new List<string>();
 				foreach(JsonProperty property in element.EnumerateObject())
-					obj.AddField(property.Name, FromElement(property.Value));
-				return obj;
+					value.AddField(property.Name, FromElement(property.Value));
+				break;
 			case JsonValueKind.Array:
-				JSONObject array = Create();
-				array.Become(Type.ARRAY);
+				value.type = Type.ARRAY;
+				value.list = new List<JSONObject>();
 				foreach(JsonElement item in element.EnumerateArray())
-					array.Add(FromElement(item));
-				return array;
-			default:
-				return new JSONObject();
+					value.Add(FromElement(item));
+				break;
 		}
+		return value;
 	}
 }

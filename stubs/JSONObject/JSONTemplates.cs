@@ -27,7 +27,7 @@ public static class JSONTemplates
 		JSONObject array = JSONObject.Create();
 		array.type = JSONObject.Type.ARRAY;
 		array.list = new List<JSONObject>();
-		if(curve == null || curve.keys == null)
+		if(curve == null)
 			return array;
 		foreach(Keyframe key in curve.keys)
 		{
@@ -45,7 +45,7 @@ public static class JSONTemplates
 	public static AnimationCurve ToAnimationCurve(JSONObject obj)
 	{
 		List<Keyframe> keys = new List<Keyframe>();
-		if(obj != null && obj.list != null)
+		if(obj.list != null)
 		{
 			foreach(JSONObject k in obj.list)
 				keys.Add(new Keyframe(Number(k, "time"), Number(k, "value"), Number(k, "inTangent"), Number(k, "outTangent")));
@@ -55,7 +55,6 @@ public static class JSONTemplates
 
 	static float Number(JSONObject obj, string name)
 	{
-		JSONObject field = obj == null ? null : obj.GetField(name);
-		return field == null ? 0f : field.n;
+		return obj.HasField(name) ? obj.GetField(name).n : 0f;
 	}
 }
