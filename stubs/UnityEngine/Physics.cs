@@ -164,9 +164,10 @@ namespace UnityEngine
 				foreach (Collider mine in go.GetComponents<Collider>())
 				{
 					if (!mine.Live) continue;
+					Bounds mineBounds = mine.bounds;
 					foreach (Collider other in all)
 					{
-						if (other.gameObject == go || !mine.bounds.Intersects(other.bounds)) continue;
+						if (other.gameObject == go || !mineBounds.Intersects(other.bounds)) continue;
 						var pair = mine.GetHashCode() < other.GetHashCode() ? (mine, other) : (other, mine);
 						if (!now.Add(pair) || contacts.Contains(pair)) continue;
 						Host.SendMessage(go, "OnCollisionEnter", new Collision { collider = other });
