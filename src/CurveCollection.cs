@@ -164,6 +164,7 @@ public class CurveCollection: MonoBehaviour {
 		if(Directory.Exists(path)) {
 			ClearCurves();
 			string[] filePaths = Directory.GetFiles(path);
+			System.Array.Sort(filePaths, System.StringComparer.Ordinal);
 			foreach(string s in filePaths) {
 				if(s.EndsWith(curveFileExtension)) {
 					CurveObject newCurve = CreateCurve();

@@ -913,9 +913,9 @@ public class CurveObject : MonoBehaviour
 			right = point1;
 		else
 			right = currFarthest;
-		// Maps a curve-point index proportionally onto the control point list, e.g. index 25 of 50
-		// with 6 control points gives 3.
-		return Mathf.FloorToInt((float)right/(float)curvePoints.Count*(float)curveControlPoints.Count);
+		// Maps a curve-point index range proportionally onto the control point index range, e.g.
+		// index 25 of 0-50 with control points 0-6 gives 3.
+		return Mathf.FloorToInt((float)right/(float)(curvePoints.Count-1)*(float)(curveControlPoints.Count-1));
 	}
 
 	public float GetSurfaceDistance(float placeOnCurve)
@@ -1031,8 +1031,7 @@ public class CurveObject : MonoBehaviour
 		if(tube)
 			setupJSON.AddField("tube",tube);
 		setupJSON.AddField("innerRadius",this.innerRadius);
-		if(cap)
-			setupJSON.AddField("cap",cap);
+		setupJSON.AddField("cap",cap);
 		setupJSON.AddField("reverseNormals",this.reverseNormals);
 		setupJSON.AddField("taper",this.taper);
 		setupJSON.AddField("taperCurve",JSONTemplates.FromAnimationCurve(this.taperCurve));
@@ -1108,11 +1107,12 @@ public class CurveObject : MonoBehaviour
 				cap = setupJSON.GetField("cap").b;
 			if(setupJSON.HasField("curveType"))
 			{
-				// A CATMULLROM value matches neither branch, so the previous curve type is kept.
 				if(setupJSON.GetField("curveType").str == CURVETYPE.CUBIC.ToString())
 					this.curveType = CURVETYPE.CUBIC;
 				else if(setupJSON.GetField("curveType").str == CURVETYPE.QUADRATIC.ToString())
 					this.curveType = CURVETYPE.QUADRATIC;
+				else if(setupJSON.GetField("curveType").str == CURVETYPE.CATMULLROM.ToString())
+					this.curveType = CURVETYPE.CATMULLROM;
 			}
 			if(setupJSON.HasField("tube"))
 				tube = setupJSON.GetField("tube").b;
@@ -1181,9 +1181,10 @@ public class CurveObject : MonoBehaviour
 				subdivisions = (int)setupJSON.GetField("subdivisions").n;
 			if(setupJSON.HasField("curveType"))
 			{
-				// Anything but CUBIC, including CATMULLROM, is rebuilt as quadratic.
 				if(setupJSON.GetField("curveType").str == CURVETYPE.CUBIC.ToString())
 					cType = CURVETYPE.CUBIC;
+				else if(setupJSON.GetField("curveType").str == CURVETYPE.CATMULLROM.ToString())
+					cType = CURVETYPE.CATMULLROM;
 				else
 					cType = CURVETYPE.QUADRATIC;
 			}
@@ -1205,6 +1206,8 @@ public class CurveObject : MonoBehaviour
 
 		if(cType == CURVETYPE.CUBIC)
 			return Curves.GetCubicCurve(subdivisions, curvePoints.ToArray());
+		else if(cType == CURVETYPE.CATMULLROM)
+			return Curves.GetCatmullCurve(subdivisions, curvePoints.ToArray());
 		else
 			return Curves.GetQuadraticCurve(subdivisions, curvePoints);
 	}
@@ -1213,6 +1216,8 @@ public class CurveObject : MonoBehaviour
 	{
 		if(type == CURVETYPE.CUBIC)
 			return Curves.GetCubicCurve(nsubdivisions, points);
+		else if(type == CURVETYPE.CATMULLROM)
+			return Curves.GetCatmullCurve(nsubdivisions, points);
 		else
 			return Curves.GetQuadraticCurve(nsubdivisions, new List<Vector3>(points));
 	}

@@ -164,17 +164,18 @@ public class CurveTests
 	}
 
 	[Fact]
-	public void LoadIgnoresCatmullRomAndOptionsKeepPoints()
+	public void CatmullRomWithCapOffRoundTripsAndOptionsKeepPoints()
 	{
 		var c = CurveObject.CreateCurve(V(0), V(1, 2), V(3));
-		c.curveType = CT.CATMULLROM; c.radius = 2;
+		c.curveType = CT.CATMULLROM; c.radius = 2; c.cap = false;
 		c.UpdateCurve();
 		var json = c.SaveCurve();
 		var d = CurveObject.CreateCurve(V(7));
 		d.curveType = CT.CUBIC;
 		d.LoadCurveOptions(json);
-		Assert.Equal((CT.CUBIC, 2f, 1), (d.curveType, d.radius, d.curveControlPoints.Count));
-		Assert.Equal(CurveObject.GetDataCurve(CT.QUADRATIC, 5, V(0), V(1, 2), V(3)), CurveObject.GetDataCurve(json));
+		Assert.Equal((CT.CATMULLROM, false, 2f, 1), (d.curveType, d.cap, d.radius, d.curveControlPoints.Count));
+		Assert.Equal(c.CurvePoints, CurveObject.GetDataCurve(json));
+		Assert.Equal(c.CurvePoints, CurveObject.GetDataCurve(CT.CATMULLROM, 5, V(0), V(1, 2), V(3)));
 	}
 
 	[Fact]
@@ -197,6 +198,7 @@ public class CurveTests
 		var b = coll.CreatePhysicsCurve();
 		b.CreatePoints(V(0), V(0, 2));
 		Assert.Equal(("Curve2", coll.transform), (b.name, b.transform.parent));
+		for (int n = 5; n <= 7; n++) coll.CreateCurve().CreatePoints(Enumerable.Range(0, n).Select(k => V(k)).ToArray());
 		coll.SetCurveSubdivision(2);
 		coll.SetCollectionMeshDisplay(false);
 		coll.SetCollectionUpdate(true);
@@ -212,7 +214,7 @@ public class CurveTests
 		coll.LoadFromDirectory(dir);
 		Directory.Delete(dir, true);
 		Assert.True(a == null);
-		Assert.Equal(new[] { 2, 4 }, coll.curveList.Select(c => c.curveControlPoints.Count).OrderBy(n => n));
+		Assert.Equal(new[] { "Curve1 4", "Curve2 2", "Curve3 5", "Curve4 6", "Curve5 7" }, coll.curveList.Select(c => c.name + " " + c.curveControlPoints.Count));
 		coll.curveList.RemoveAt(0);
 		coll.RenameToGeneric();
 		Assert.Equal("Curve1", coll.curveList[0].name);

@@ -97,6 +97,11 @@ public class GameTests
 		Assert.Equal(3, points.Count);
 		Assert.DoesNotContain(middle, points);
 		Assert.True(middle == null);
+
+		Start();
+		foreach (float x in new[] { 700f, 600f, 500f }) Click(x, 300);
+		float[] inOrder = { 800, 700, 600, 500, 400, 0 };
+		for (int i = 0; i < 6; i++) At(inOrder[i], 300, G.path.curveControlPoints[i]);
 	}
 
 	[Fact]
