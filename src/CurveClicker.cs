@@ -37,7 +37,7 @@ public class CurveClicker : MonoBehaviour {
 		hitManipPoint = false;
 		mouseRay = Camera.main.ScreenPointToRay(Input.mousePosition);
 		mouseHits = 
-			Physics.RaycastAll(mouseRay, curveCollider.bounds.center.magnitude + curveCollider.bounds.max.magnitude + curveCollider.bounds.min.magnitude);
+			Physics.RaycastAll(mouseRay, mouseRay.origin.magnitude + curveCollider.bounds.center.magnitude + curveCollider.bounds.max.magnitude + curveCollider.bounds.min.magnitude);
 		
 		// With several hits, any hit that has a ManipulationPoint is grabbed instead of creating a
 		// new point; the curve hit still sets clickPosition.

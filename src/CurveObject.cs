@@ -463,9 +463,7 @@ public class CurveObject : MonoBehaviour
 		{
 			Vector3 p = curvePoints[i] - transform.position;
 			
-			// Inner taper samples at i/Count while the outer wall uses i/(Count-1), so the two
-			// walls' tapers differ slightly toward the end.
-			float taperMod = taperCurve!=null?taperCurve.Evaluate(i*(1.0f/curvePoints.Count)):1;
+			float taperMod = taperCurve!=null?taperCurve.Evaluate(i*(1.0f/(curvePoints.Count-1))):1;
 			tangent = tangents[i];
 			nn = normals[i];
 			Vector3.OrthoNormalize(ref tangents[i],ref normals[i]);
@@ -476,7 +474,7 @@ public class CurveObject : MonoBehaviour
 				
 				norms.Add(spot);
 				if(j == 0)
-					uvs[k] = new Vector2(0+uOffset,i*(1.0f*vRepeat/(curvePoints.Count-1))+vOffset);
+					uvs[k] = new Vector2(0+uOffset,i*(1.0f*vRepeat/curvePoints.Count)+vOffset);
 				else
 					uvs[k] = new Vector2(j*(1.0f*uRepeat/widthDivisions)+uOffset, i*(1.0f*vRepeat/curvePoints.Count)+vOffset);
 				k++;
@@ -1028,8 +1026,7 @@ public class CurveObject : MonoBehaviour
 		setupJSON.AddField("subdivisions",this.subdivisions);
 		setupJSON.AddField("curveType",this.curveType.ToString());
 		setupJSON.AddField("loop",this.loop);
-		if(tube)
-			setupJSON.AddField("tube",tube);
+		setupJSON.AddField("tube",tube);
 		setupJSON.AddField("innerRadius",this.innerRadius);
 		setupJSON.AddField("cap",cap);
 		setupJSON.AddField("reverseNormals",this.reverseNormals);
@@ -1045,9 +1042,9 @@ public class CurveObject : MonoBehaviour
 		setupJSON.AddField("vRepeat",this.vRepeat);
 		setupJSON.AddField("uOffset",this.uOffset);
 		setupJSON.AddField("vOffset",this.vOffset);
+		setupJSON.AddField("spiral",spiral);
 		if(spiral)
 		{
-			setupJSON.AddField("spiral",spiral);
 			setupJSON.AddField("spiralOffset",spiralOffset);
 			setupJSON.AddField("spiralRadius",spiralRadius);
 			setupJSON.AddField("reverseSpiral",reverseSpiral);

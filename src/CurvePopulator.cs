@@ -91,8 +91,9 @@ public class CurvePopulator : MonoBehaviour {
 
 	public void UpdatePlacement(int i) {
 		// Evenly spaced fractions. With 3 objects and ends included, spacing is 1/2, giving 0,
-		// 0.5, 1. Without ends, spacing is 1/4, giving 0.25, 0.5, 0.75.
-		float placementAdjuster = 1f/(placedObjects.Count-1+(placeOnEnds ? 0 : 2));
+		// 0.5, 1. Without ends, spacing is 1/4, giving 0.25, 0.5, 0.75. A single object with ends
+		// included stands at 0.
+		float placementAdjuster = 1f/Mathf.Max(1, placedObjects.Count-1+(placeOnEnds ? 0 : 2));
 		float objectPlacementAmount = placeEvenly ? (i+(placeOnEnds ? 0 : 1))*placementAdjuster : objectPlacement[i];
 		if(aroundCurve) {
 			placedObjects[i].position = (lengthPlacement ? placementCurve.GetCurveLengthDistributedLerp(0f, 1f, objectPlacementAmount) :
@@ -119,8 +120,8 @@ public class CurvePopulator : MonoBehaviour {
 
 	public void SetObjectPlacementAsEven() {
 		for(int i = 0; i < placedObjects.Count; i ++) {
-			// A single object divides by zero here.
-			objectPlacement[i] = (i*(1f/(placedObjects.Count-1)));
+			// A single object stands at 0.
+			objectPlacement[i] = (i*(1f/Mathf.Max(1, placedObjects.Count-1)));
 		}
 	}
 

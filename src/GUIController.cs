@@ -317,7 +317,7 @@ public class GUIController : MonoBehaviour {
     }
 
     public static string DecimalChop(float f) {
-        return DecimalChop(f.ToString(), 2);
+        return DecimalChop(f.ToString("0.#########", System.Globalization.CultureInfo.InvariantCulture), 2);
     }
 }
 [System.Serializable]

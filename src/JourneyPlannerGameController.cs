@@ -182,6 +182,7 @@ public class JourneyPlannerGameController : GameController {
 			}
 	
 			JSONObject jsonObject = new JSONObject(new System.Text.UTF8Encoding(true).GetString(bytesRead, 0, (int)(saveFileStream.Length)));
+			saveFileStream.Close();
 			Debug.Log("loading DB");
 			JPEventDataBase.me.Load(jsonObject);
 		}
@@ -317,6 +318,7 @@ public class JourneyPlannerGameController : GameController {
 		if(PlayerVan.me.currentMapSection.sectionN >= JPEventDataBase.me.eventTables.Count)
 		{
 			Debug.Log("section larger then event tables");
+			return;
 		}
 		
 		currentEvent = JPEventDataBase.me.eventTables[PlayerVan.me.currentMapSection.sectionN].events[Random.Range(0, JPEventDataBase.me.eventTables[PlayerVan.me.currentMapSection.sectionN].events.Count)];

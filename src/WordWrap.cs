@@ -58,14 +58,18 @@ public class WordWrap {
 
             widthRatio = fitWithin.bounds.size.x / test.renderer.bounds.size.x;
 
-            if (widthRatio < 1.0f) {
+            // A line with no space can't be broken: it is placed whole, like a fitting one.
+            if (widthRatio < 1.0f && line.IndexOf(' ') != -1) {
                 // First guess at the break: the last space before the fraction of characters that
                 // fits, e.g. ratio 0.5 on 40 characters looks back from index 20.
                 splitPos = line.LastIndexOf(' ', (int)(widthRatio * line.Length)) + 1;
+                // A word wider than the box, with no space before the guess, keeps a line of its own.
+                if (splitPos == 0)
+                    splitPos = line.IndexOf(' ') + 1;
                 string section = line.Substring(0, splitPos);
                 test.text = section;
                 // make sure we didn't split in the middle of a word
-                if (test.renderer.bounds.size.x > fitWithin.bounds.size.x) {
+                if (test.renderer.bounds.size.x > fitWithin.bounds.size.x && section.LastIndexOf(' ', section.Length - 2) != -1) {
                     // If the guessed line still overflows, it backs up one more word.
                     splitPos = section.LastIndexOf(' ', section.Length - 2) + 1;
                     section = section.Substring(0, splitPos);

@@ -171,9 +171,10 @@ public class CurveTests
 		c.UpdateCurve();
 		var json = c.SaveCurve();
 		var d = CurveObject.CreateCurve(V(7));
-		d.curveType = CT.CUBIC;
+		d.curveType = CT.CUBIC; d.tube = d.spiral = true;
 		d.LoadCurveOptions(json);
 		Assert.Equal((CT.CATMULLROM, false, 2f, 1), (d.curveType, d.cap, d.radius, d.curveControlPoints.Count));
+		Assert.False(d.tube || d.spiral);
 		Assert.Equal(c.CurvePoints, CurveObject.GetDataCurve(json));
 		Assert.Equal(c.CurvePoints, CurveObject.GetDataCurve(CT.CATMULLROM, 5, V(0), V(1, 2), V(3)));
 	}
@@ -269,6 +270,12 @@ public class CurveTests
 		c.UpdateCurve();
 		Near(V(2), o[1].position);
 		Near(V(0, 1), o[0].position);
+		pop.RemoveObject(o[2]);
+		c.UpdateCurve();
+		Near(V(0, 1), o[0].position); // a single object stands at the start
+		pop.objectPlacement[0] = 0.5f;
+		pop.SetObjectPlacementAsEven();
+		Assert.Equal(0, pop.objectPlacement[0]);
 	}
 
 	[Fact]

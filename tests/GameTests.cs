@@ -102,6 +102,10 @@ public class GameTests
 		foreach (float x in new[] { 700f, 600f, 500f }) Click(x, 300);
 		float[] inOrder = { 800, 700, 600, 500, 400, 0 };
 		for (int i = 0; i < 6; i++) At(inOrder[i], 300, G.path.curveControlPoints[i]);
+
+		Camera.main.transform.position = new Vector3(0, 0, -100); // further than the route's bounds reach from the origin
+		Click(300, 300);
+		At(300, 300, G.path.curveControlPoints[5]);
 	}
 
 	[Fact]
@@ -306,6 +310,11 @@ public class GameTests
 			Host.RunSeconds(7.5f);
 			Assert.Equal("A saved event.", EventScreen.me.eventText.text);
 			Assert.Equal(12, Van.food); // 10, -2 drained, +4
+			Key("r");
+			Host.RunSeconds(4); // section 1 has no table: no event, play goes on
+			Assert.Same(MapScreen.me, Cur);
+			Assert.Equal(5, G.trail.curveControlPoints.Count);
+			Assert.Equal("Time: 11", MapScreen.me.timeText.text);
 			G.EventSetup();
 			Assert.Equal(6, JPEventDataBase.me.eventTables.Count);
 		}

@@ -278,6 +278,8 @@ public class GuiTests
 		Assert.Equal("\t\t  aaaa \n\t\t  bbbb \ncccc dddd", text.text);
 		WordWrap.WrapText("aaaa bbbbb cccc", text, Box(5.2f, 9), true, false, test); // first guess too wide
 		Assert.Equal("aaaa \nbbbbb cccc", text.text);
+		Assert.Equal("", WordWrap.WrapText("aa bbbbbbbbbbbb cc dddddddddddd", text, Box(2.5f, 10), true, false, test)); // words wider than the box
+		Assert.Equal("aa \nbbbbbbbbbbbb \ncc \ndddddddddddd", text.text);
 		Assert.Equal(1, WordWrap.WrapTextExact("abcdefghijkl xy", text, box, test));
 		Assert.Equal("abcdefghijkl\nxy", text.text);
 	}
