@@ -68,7 +68,7 @@ public class CurveClicker : MonoBehaviour {
 		if(!hitManipPoint && createManipulationPointOnClick 
 		   && shouldCreatePoint) {
 			GameObject newCP = curve.InsertControlPoint(curve.GetInsertIndexOnCurve(clickPosition), preserveEnd);
-			newCP.transform.localPosition = new Vector3(clickPosition.x, clickPosition.y, clickPosition.z);
+			newCP.transform.localPosition = clickPosition;
 			ManipulationPoint curveController = newCP.AddComponent<ManipulationPoint>();
 			curveController.Held = true;
 		}

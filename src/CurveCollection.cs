@@ -44,8 +44,7 @@ public class CurveCollection: MonoBehaviour {
 		float start = tInt*duration2 + timeStart;
 		float end = tInt2*duration2 + timeStart;
 
-		Vector3 returnLerp = curveList[tInt].GetCurveLerp(start, end, currentTime);
-		return returnLerp;
+		return curveList[tInt].GetCurveLerp(start, end, currentTime);
 	}
 
 	private delegate void CurveGroupDelegate (CurveObject co, 

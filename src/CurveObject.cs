@@ -698,8 +698,7 @@ public class CurveObject : MonoBehaviour
 		float timeChunk = timeTot/(spiral?(spiralPoints.Length-1):curvePoints.Count-1);
 		float currover = spot * timeChunk+timeStart;
 		float lerpUnitSmaller =  Mathf.Lerp(0,1,((currentTime-currover)/timeChunk));
-		Vector3 p = Vector3.Lerp (spiral?spiralPoints[spot]:curvePoints[spot], spiral?spiralPoints[spot2]:curvePoints[spot2], lerpUnitSmaller);
-		return p;
+		return Vector3.Lerp (spiral?spiralPoints[spot]:curvePoints[spot], spiral?spiralPoints[spot2]:curvePoints[spot2], lerpUnitSmaller);
 	}
 
 	public Vector3 GetCurveLengthDistributedLerp(float timeStart, float timeEnd, float currentTime)
@@ -913,7 +912,7 @@ public class CurveObject : MonoBehaviour
 			right = currFarthest;
 		// Maps a curve-point index range proportionally onto the control point index range, e.g.
 		// index 25 of 0-50 with control points 0-6 gives 3.
-		return Mathf.FloorToInt((float)right/(float)(curvePoints.Count-1)*(float)(curveControlPoints.Count-1));
+		return Mathf.FloorToInt((float)right/(curvePoints.Count-1)*(curveControlPoints.Count-1));
 	}
 
 	public float GetSurfaceDistance(float placeOnCurve)
@@ -1194,8 +1193,7 @@ public class CurveObject : MonoBehaviour
 			// A points field with no list throws here.
 			for(int i = 0; i < curveJSON.GetField("points").list.Count; i++)
 			{
-				Vector3 point = JSONTemplates.ToVector3(curveJSON.GetField("points").list[i]);
-				curvePoints.Add(point);
+				curvePoints.Add(JSONTemplates.ToVector3(curveJSON.GetField("points").list[i]));
 			}
 			if(loop)
 				curvePoints.Add(JSONTemplates.ToVector3(curveJSON.GetField("points").list[0]));

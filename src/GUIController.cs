@@ -203,13 +203,13 @@ public class GUIController : MonoBehaviour {
         Debug.DrawRay(ray.origin, ray.direction * orthoCam.farClipPlane);
 
         RaycastHit[] m = Physics.RaycastAll(ray, orthoCam.farClipPlane,
-            (int)LayerNames.ORTHO_HUD_LAYER_MASK);
+            LayerNames.ORTHO_HUD_LAYER_MASK);
 
         ray = perspCam.ScreenPointToRay(position);
         Debug.DrawRay(ray.origin, ray.direction * perspCam.farClipPlane);
 
         RaycastHit[] h = Physics.RaycastAll(ray, perspCam.farClipPlane,
-            (int)LayerNames.PERSP_HUD_LAYER_MASK);
+            LayerNames.PERSP_HUD_LAYER_MASK);
 
         RaycastHit[] hits = new RaycastHit[m.Length + h.Length];
 

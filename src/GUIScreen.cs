@@ -43,7 +43,7 @@ public class GUIScreen : MonoBehaviour, ActionAcceptor {
 
     public Camera cam { get { return orthographic ? GUIController.me.orthoCam : GUIController.me.perspCam; } }
     public int layerNum { get { return orthographic ? LayerNames.ORTHO_HUD_LAYER_NUM : LayerNames.PERSP_HUD_LAYER_NUM; } }
-    public int LayerMask { get { return orthographic ? (int)LayerNames.ORTHO_HUD_LAYER_MASK : (int)LayerNames.PERSP_HUD_LAYER_MASK; } }
+    public int LayerMask { get { return orthographic ? LayerNames.ORTHO_HUD_LAYER_MASK : LayerNames.PERSP_HUD_LAYER_MASK; } }
 
     public bool clickDown = false;
     public bool wasHolding = false;
@@ -56,8 +56,8 @@ public class GUIScreen : MonoBehaviour, ActionAcceptor {
     public virtual void Awake() {
         // The layer must match the camera in use, or GUIController's layer-masked raycasts will
         // miss these buttons.
-        if (orthographic) Utility.SetLayerRecursively(gameObject, (int)LayerNames.ORTHO_HUD_LAYER_NUM);
-        else Utility.SetLayerRecursively(gameObject, (int)LayerNames.PERSP_HUD_LAYER_NUM);
+        if (orthographic) Utility.SetLayerRecursively(gameObject, LayerNames.ORTHO_HUD_LAYER_NUM);
+        else Utility.SetLayerRecursively(gameObject, LayerNames.PERSP_HUD_LAYER_NUM);
 
         foreach (Button b in buttons) {
             if (b == null) { Debug.LogError("Null button! Check the buttons list on this GUIScreen.", this); continue; }
