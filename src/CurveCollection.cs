@@ -75,7 +75,7 @@ public class CurveCollection: MonoBehaviour {
 	private void SaveCurve(CurveObject co, 
 	                       bool b = false, string str = "", int i = 0, float n = 0) {
 		// path is expected to end in a separator, which SaveAllCurves adds.
-		co.SaveToFile(str + co.name + ".txt");
+		co.SaveToFile(str + co.name + curveFileExtension);
 	}
 
 	private void SetCurveSubdivisionDel(CurveObject co, 

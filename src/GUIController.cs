@@ -229,7 +229,7 @@ public class GUIController : MonoBehaviour {
 
         foreach (RaycastHit hit in hits) {
             // A GUIBlocker collider stops the search, so nothing behind it gets the press.
-            if (hit.collider.tag == "GUIBlocker") break;
+            if (hit.collider.tag == LayerNames.GUI_BLOCKER_TAG) break;
 
             Button b = hit.collider.gameObject.GetComponent<Button>();
             if (b == null) continue;
