@@ -600,7 +600,7 @@ public class CurveObject : MonoBehaviour
 		SewVertsForCap(nVertsPerRow,verts.Length-nVertsPerRow-1,ref lastTriangleN,ref triangles,true);
 	}
 
-	public void SewVertsForCap(int nInRing, int nStartVert, ref int startTri, ref int[] triangles, bool swapUvs = false)
+	public void SewVertsForCap(int nInRing, int nStartVert, ref int startTri, ref int[] triangles, bool flipWinding = false)
 	{
 		int a = 0,b = 0,c = 0, lastB = 0;
 		bool swap = true;
@@ -624,9 +624,9 @@ public class CurveObject : MonoBehaviour
 				lastB = b+1;
 			}
 			
-			// The end cap passes swapUvs true so its winding is flipped against the start cap,
+			// The end cap passes flipWinding true so its winding is flipped against the start cap,
 			// making both face outward.
-			if(reverseNormals == swapUvs)
+			if(reverseNormals == flipWinding)
 			{
 				if(i%2==0)
 				{
@@ -720,18 +720,18 @@ public class CurveObject : MonoBehaviour
 		// Scales TotalDistance, which measures the active list (spiral or plain); passing a
 		// different list than that makes lengths disagree and can fall through to zero.
 		float lengthWanted = (TotalDistance) * (currentTime-timeStart)/(timeEnd-timeStart);
-		float currttal = 0;
+		float currTotal = 0;
 		float lengthDist = 0;
 		for(int i=0; i<curvePoints.Count-1;i++)
 		{
 			lengthDist = Vector3.Distance(curvePoints[i],curvePoints[i+1]);
-			if(currttal+lengthDist >= lengthWanted)
+			if(currTotal+lengthDist >= lengthWanted)
 			{
 				// Zero-length segments divide 0 by 0 here when lengthWanted equals the running
 				// total.
-				return Vector3.Lerp(curvePoints[i],curvePoints[i+1],(lengthWanted-currttal)/lengthDist);
+				return Vector3.Lerp(curvePoints[i],curvePoints[i+1],(lengthWanted-currTotal)/lengthDist);
 			} else
-				currttal += lengthDist;
+				currTotal += lengthDist;
 		}
 		// Reached only when lengthWanted exceeds the summed length, such as a time before
 		// timeStart gives negative and hits the first segment instead.
@@ -884,22 +884,22 @@ public class CurveObject : MonoBehaviour
 	public int GetInsertIndexOnCurve(Vector3 point)
 	{
 		// Throws when the curve has not been built yet and has no points.
-		float dist = Vector3.Distance(curvePoints[0],point), farthestPoint;
-		farthestPoint = dist;
-		int currFarthest = 0;
+		float dist = Vector3.Distance(curvePoints[0],point), nearestDistance;
+		nearestDistance = dist;
+		int nearestIndex = 0;
 		for(int i = 0; i < curvePoints.Count; i++)
 		{
 			dist = Vector3.Distance(curvePoints[i],point);
-			if(dist < farthestPoint)
+			if(dist < nearestDistance)
 			{
-				currFarthest = i;
-				farthestPoint = dist;
+				nearestIndex = i;
+				nearestDistance = dist;
 			}
 		}
 		bool dirRight = false;
 		// Neighbours are clamped at both ends so the nearest point's index never goes out of
 		// range.
-		int point1 = currFarthest==0?0:currFarthest-1, point2 = currFarthest==curvePoints.Count-1?curvePoints.Count-1:currFarthest+1;
+		int point1 = nearestIndex==0?0:nearestIndex-1, point2 = nearestIndex==curvePoints.Count-1?curvePoints.Count-1:nearestIndex+1;
 		float distPoint1 = Vector3.Distance(curvePoints[point1],point), distPoint2 = Vector3.Distance(curvePoints[point2],point);
 		if(distPoint1 < distPoint2)
 		{
@@ -909,7 +909,7 @@ public class CurveObject : MonoBehaviour
 		if(dirRight)
 			right = point1;
 		else
-			right = currFarthest;
+			right = nearestIndex;
 		// Maps a curve-point index range proportionally onto the control point index range, e.g.
 		// index 25 of 0-50 with control points 0-6 gives 3.
 		return Mathf.FloorToInt((float)right/(curvePoints.Count-1)*(curveControlPoints.Count-1));
