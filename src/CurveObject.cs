@@ -57,13 +57,12 @@ public class CurveObject : MonoBehaviour
 	public bool createCollider = false;
 	Vector3[] verts = new Vector3[0];
 	Vector2[] uvs = new Vector2[0];
-	List<Vector3> norms = new List<Vector3>();
 	int[] tris = new int[0];
 	public bool smoothMeshAngles = true;
 	Vector3[] normals = new Vector3[0];
 	Vector3[] tangents = new Vector3[0];
 	Vector3[] spiralPoints = new Vector3[0];
-	Vector3 normal,lastNormal,perp;
+	Vector3 normal,lastNormal;
 	public MeshFilter mf;
 	MeshRenderer mr;
 	public MeshCollider mCollider;
@@ -267,7 +266,6 @@ public class CurveObject : MonoBehaviour
 			tangents = new Vector3[newVertsN];
 		if(tris.Length != newTrisN)
 			tris = new int[newTrisN];
-		norms.Clear();
 		
 		float w = 360.0f/widthDivisions;
 		float twistAdd = twist/curvePoints.Count;
@@ -319,8 +317,6 @@ public class CurveObject : MonoBehaviour
 				// Example: radius 0.5, taperMod 1, taper 1 on 12 points gives taperAdd 0.1, so
 				// ring 10 sits at 0.5 + 1.0 = 1.5 from the curve.
 				verts[k] = p + spot.normalized*(taperMod*radius + taperAdd*i);
-				
-				norms.Add(spot);
 				if(j == 0)
 					uvs[k] = new Vector2(0+uOffset,i*(1.0f*vRepeat/curvePoints.Count)+vOffset);
 				else
@@ -390,7 +386,7 @@ public class CurveObject : MonoBehaviour
 		}
 		if(curveMat != null)
 			mr.material = curveMat;
-		// Normals come from RecalculateNormals, not from the normals or norms arrays built above.
+		// Normals come from RecalculateNormals, not from the normals array built above.
 		curveMesh.RecalculateNormals();
 		curveMesh.RecalculateBounds();
 	}
@@ -414,7 +410,6 @@ public class CurveObject : MonoBehaviour
 			tangents = new Vector3[newVertsN];
 		if(tris.Length != newTrisN)
 			tris = new int[newTrisN];
-		norms.Clear();
 		
 		float w = 360.0f/widthDivisions;
 		float twistAdd = twist/curvePoints.Count;
@@ -442,8 +437,6 @@ public class CurveObject : MonoBehaviour
 			{
 				Vector3 spot = Quaternion.AngleAxis(w*j + edgeOffset + (twistAdd*i), tangents[i]) * normals[i];
 				verts[k] = p + spot.normalized*(taperMod*radius + taperAdd*i);
-				
-				norms.Add(spot);
 				if(j == 0)
 					uvs[k] = new Vector2(0+uOffset,i*(1.0f*vRepeat/curvePoints.Count)+vOffset);
 				else
@@ -471,8 +464,6 @@ public class CurveObject : MonoBehaviour
 			{
 				Vector3 spot = Quaternion.AngleAxis(w*j + edgeOffset + (twistAdd*i), tangents[i]) * normals[i];
 				verts[k] = p + spot.normalized*(taperMod*innerRadius + taperAdd*i);
-				
-				norms.Add(spot);
 				if(j == 0)
 					uvs[k] = new Vector2(0+uOffset,i*(1.0f*vRepeat/curvePoints.Count)+vOffset);
 				else

@@ -29,10 +29,6 @@ public class GUIController : MonoBehaviour {
 
     Transform nineTileParent;
 
-    Ray ray;
-
-    IntVector2 lastResolution = new IntVector2();
-
     // Use this for initialization
     void Awake () {
         me = this;

@@ -64,7 +64,6 @@ public class JourneyPlannerGameController : GameController {
 	
 	//EVENT STUFF
 	int staticEventTableIndex = 5;
-	string newGameEventPath;
 	string newGameEventName = "newGameEventHandler.txt";
 	public static string loadPath;
 	FileStream saveFileStream = null;
@@ -170,14 +169,12 @@ public class JourneyPlannerGameController : GameController {
 			saveFileStream = File.OpenRead(path);
 			bytesRead = new byte[saveFileStream.Length];
 			int amountToRead = (int)(saveFileStream.Length);
-			int totalBytesRead = 0;
 			while(amountToRead > 0)
 			{
 				// Each read asks for the full file length at offset 0, so only a single complete
 				// read fills the buffer as intended.
 				int readCount = saveFileStream.Read(bytesRead, 0, (int)(saveFileStream.Length));
 				if(readCount == 0) break;
-				totalBytesRead += readCount;
 				amountToRead -= readCount;
 			}
 	

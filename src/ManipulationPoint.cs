@@ -71,10 +71,7 @@ public class ManipulationPoint : MonoBehaviour {
 	}
 
 	Vector3 clickStartPosition;
-	Vector3 clickCurrentPosition;
 	Vector3 startPosition;
-
-	Vector3 currentPosition;
 
 	CurveUtilityDuplicates.EmptyVoid OnUnHeld;
 

@@ -1,5 +1,0 @@
-public class IntVector2
-{
-	public int x;
-	public int y;
-}
