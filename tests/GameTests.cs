@@ -1,4 +1,4 @@
-// Jobs 1 to 9 of JOBS.md (the game), through the start's scene, typed keys and mouse presses.
+// The game, through the start's scene, typed keys and mouse presses.
 using UnityEngine;
 using Xunit;
 
@@ -58,7 +58,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job1_StartPlacesVanRouteAndLoadsNewGameEvents()
+	public void StartPlacesVanRouteAndLoadsNewGameEvents()
 	{
 		Start();
 		At(800, 300, Van.gameObject);
@@ -73,7 +73,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job2_ClickAddsAndDragsPointClampsToPlayAreaRightClickRemoves()
+	public void ClickAddsAndDragsPointClampsToPlayAreaRightClickRemoves()
 	{
 		Start();
 		Mouse(200, 300, true);
@@ -109,7 +109,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job3_BeginMovesVanShowsStatsDrainsAndAddsSectionBuffs()
+	public void BeginMovesVanShowsStatsDrainsAndAddsSectionBuffs()
 	{
 		Start();
 		Van.currentMapSection = GameObject.Find("Section 1").GetComponent<MapSection>(); // food +1 a tick
@@ -127,7 +127,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job4_EventFiresAfterTravelPausesShowsTextAndReadyResumes()
+	public void EventFiresAfterTravelPausesShowsTextAndReadyResumes()
 	{
 		Start(1);
 		Key("b");
@@ -158,7 +158,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job5_FuelBelowZeroWithMoneyForcesMoneyConversion()
+	public void FuelBelowZeroWithMoneyForcesMoneyConversion()
 	{
 		Start();
 		Van.fuel = 0;
@@ -191,7 +191,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job6_SecondCrewMemberAtZeroMoraleEndsGame()
+	public void SecondCrewMemberAtZeroMoraleEndsGame()
 	{
 		Start();
 		Van.characters[0].morale = 0;
@@ -218,7 +218,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job7_VanReachingDestinationEndsGame()
+	public void VanReachingDestinationEndsGame()
 	{
 		Start(0);
 		Key("b");
@@ -233,7 +233,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job8_SetupRestartsRouteAtVanAndBeginGoesOn()
+	public void SetupRestartsRouteAtVanAndBeginGoesOn()
 	{
 		Start();
 		Key("b");
@@ -297,7 +297,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job9_LoadPathLoadsSavedEventsOnceThenNewGameFile()
+	public void LoadPathLoadsSavedEventsOnceThenNewGameFile()
 	{
 		string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jp-saved-events.txt");
 		System.IO.File.WriteAllText(file, "[{\"events\": [{\"text\": \"A saved event.\", \"food\": 4}]}]");
