@@ -153,20 +153,20 @@ public class JourneyPlannerGameController : GameController {
 	
 	public void EventSetup()
 	{
-		string path = string.Empty;
+		string eventPath = string.Empty;
 		// loadPath is used once and then cleared, so a later setup falls back to the new-game
 		// file.
 		if(loadPath != null)
 		{
-			path = loadPath;
+			eventPath = loadPath;
 			loadPath = null;
 		}
 		else
-			path = Path.Combine(Application.dataPath, newGameEventName);
+			eventPath = Path.Combine(Application.dataPath, newGameEventName);
 		
-		if(File.Exists(path))
+		if(File.Exists(eventPath))
 		{
-			saveFileStream = File.OpenRead(path);
+			saveFileStream = File.OpenRead(eventPath);
 			bytesRead = new byte[saveFileStream.Length];
 			int amountToRead = (int)(saveFileStream.Length);
 			while(amountToRead > 0)
