@@ -56,8 +56,7 @@ public class GUIScreen : MonoBehaviour, ActionAcceptor {
     public virtual void Awake() {
         // The layer must match the camera in use, or GUIController's layer-masked raycasts will
         // miss these buttons.
-        if (orthographic) Utility.SetLayerRecursively(gameObject, LayerNames.ORTHO_HUD_LAYER_NUM);
-        else Utility.SetLayerRecursively(gameObject, LayerNames.PERSP_HUD_LAYER_NUM);
+        Utility.SetLayerRecursively(gameObject, layerNum);
 
         foreach (Button b in buttons) {
             if (b == null) { Debug.LogError("Null button! Check the buttons list on this GUIScreen.", this); continue; }
